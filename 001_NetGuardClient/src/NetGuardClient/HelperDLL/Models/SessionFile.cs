@@ -1,0 +1,7 @@
+namespace NetGuardHelper.Models
+{
+    internal class SessionFile
+    {
+        public string? SessionKey { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace NetGuardClient.Models {
+    class SessionFile {
+        public string SessionKey { get; set; }
+    }
+}
