@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using NetGuardHelper.Extensions;
+using NetGuardClient.Extensions;
 using NetGuardHelper.Models;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using NetGuardHelper.Models;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Windows;
-using System.Security.Policy;
 
 namespace NetGuardHelper.Services
 {

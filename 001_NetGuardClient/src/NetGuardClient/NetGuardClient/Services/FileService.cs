@@ -26,7 +26,7 @@ namespace NetGuardClient.Services
 		private static string GetFilePassword(ProgramInfo programInfo)
 		{
 			string userName;
-			if (programInfo.UserTypeAsEnum == UserTypeEnum.Win) 
+			if (programInfo.UserTypeAsEnum == ProgramInfo.UserTypeEnum.CurrentUser) 
 				userName = Environment.UserName;
 			else
 				userName = programInfo.UserName;
@@ -77,7 +77,7 @@ namespace NetGuardClient.Services
 		private static string GetMutexName(string filePath)
 		{
 			// mutex w windows przyjmuje do 250 znaków!
-			var fileName = filePath.Replace(@"\", "_");
+			var fileName = filePath.Replace(@"\", "_").Replace("/", "_");
 
 			// ograniczenie do 250 znaków
 			var startPos = fileName.Length - 250;
@@ -150,7 +150,7 @@ namespace NetGuardClient.Services
 				return Directory.Exists(programInfo.UserAppDataPath);
 
 			// catalog should exist during hosting
-			if (programInfo.UserTypeAsEnum != UserTypeEnum.Win)
+			if (programInfo.UserTypeAsEnum != ProgramInfo.UserTypeEnum.CurrentUser)
 				return true;
 
 			return false;

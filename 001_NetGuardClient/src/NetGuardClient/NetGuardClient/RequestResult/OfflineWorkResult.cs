@@ -1,0 +1,4 @@
+namespace NetGuardClient.RequestResult {
+    public class OfflineWorkResult : ApiResult {
+    }
+}

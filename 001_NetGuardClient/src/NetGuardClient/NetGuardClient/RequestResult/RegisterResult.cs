@@ -1,0 +1,6 @@
+namespace NetGuardClient.RequestResult {
+    public class RegisterResult : ApiResult {
+        public string LicenseGuid { get; set; }
+        public string LicenseHash { get; set; }
+    }
+}

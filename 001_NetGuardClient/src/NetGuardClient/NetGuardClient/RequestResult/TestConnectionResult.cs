@@ -1,0 +1,5 @@
+namespace NetGuardClient.RequestResult {
+    public class TestConnectionResult : ApiResult {
+        public string ServerAddress { get; set; }
+    }
+}
