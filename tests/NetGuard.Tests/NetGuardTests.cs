@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using NetGuardClient;
 using NetGuardClient.Enums;
 using NetGuardClient.Extensions;
@@ -204,7 +205,7 @@ namespace NetGuard.Tests
         }
 
         [Fact]
-        public void DeleteOldSessions_LogsOutTheSessionsOfEndedProcessesAndDeletesTheirFiles()
+        public async Task DeleteOldSessions_LogsOutTheSessionsOfEndedProcessesAndDeletesTheirFiles()
         {
             SaveKeyFile();
             FileService.SaveSessionFile(programInfo, "ended-session");
@@ -216,11 +217,11 @@ namespace NetGuard.Tests
             FileService.SaveSessionFile(programInfo, "current-session");
 
             netGuard.SetServersAddresses(server.DeadAddress);
-            ServiceManager.DeleteOldSessions(programInfo).GetAwaiter().GetResult();
+            await ServiceManager.DeleteOldSessions(programInfo);
             Assert.True(File.Exists(old));
 
             netGuard.SetServersAddresses(server.Address);
-            ServiceManager.DeleteOldSessions(programInfo).GetAwaiter().GetResult();
+            await ServiceManager.DeleteOldSessions(programInfo);
             Assert.False(File.Exists(old));
             Assert.True(File.Exists(current));
         }
