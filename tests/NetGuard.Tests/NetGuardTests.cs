@@ -1,7 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using NetGuardClient;
 using NetGuardClient.Enums;
 using NetGuardClient.Extensions;
@@ -141,6 +147,26 @@ namespace NetGuard.Tests
 
             Assert.Equal(NetResult.resultPositive, result.Outcome);
             Assert.Equal(server.Address, result.Info);
+        }
+
+        [Fact]
+        public async Task TestConnection_RefusesAServerWhoseSelfSignedCertificateIsNotTrusted()
+        {
+            using var key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddIpAddress(IPAddress.Loopback);
+            request.CertificateExtensions.Add(names.Build());
+            using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+
+            WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
+            builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(certificate)));
+            await using WebApplication app = builder.Build();
+            app.MapPost("/api/v3/{action}", () => new { Status = StatusEnum.PING, ServerAddress = "self-signed" });
+            await app.StartAsync();
+
+            netGuard.SetServersAddresses(app.Urls.First());
+            Assert.Equal(NetResult.resultNegative, netGuard.TestConnection(programInfo).Outcome);
         }
 
         [Fact]

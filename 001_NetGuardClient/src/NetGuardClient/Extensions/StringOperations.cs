@@ -107,7 +107,8 @@ namespace NetGuardClient.Extensions
                                     new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                                 {
                                     var plainTextBytes = new byte[cipherTextBytes.Length];
-                                    var decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                                    int decryptedByteCount = 0, read;
+                                    while ((read = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0) decryptedByteCount += read;
                                     memoryStream.Close();
                                     cryptoStream.Close();
                                     return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);

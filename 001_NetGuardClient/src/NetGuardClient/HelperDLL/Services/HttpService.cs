@@ -44,7 +44,7 @@ namespace NetGuardHelper.Services
 
                         string url = ApiUrls[nUrl] + path;
                                 System.Threading.Tasks.Task<HttpResponseMessage> async_resp = client.GetAsync(url);
-                        if (async_resp.Result.IsSuccessStatusCode)
+                        if ((await async_resp).IsSuccessStatusCode)
                         {
                             lastWorkingAddress = nUrl;
                             return JsonConvert.DeserializeObject<ApiResult>(await async_resp.Result.Content.ReadAsStringAsync());

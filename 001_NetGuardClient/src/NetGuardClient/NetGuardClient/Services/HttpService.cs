@@ -117,8 +117,8 @@ namespace NetGuardClient.Services
 						{
 							string requestUri = $"{ApiUrls[i]}{action}";
 
-							var httpResponse = client.PostAsync(requestUri,
-								new StringContent(requestJson, Encoding.UTF8, "application/json")).Result;
+							var httpResponse = await client.PostAsync(requestUri,
+								new StringContent(requestJson, Encoding.UTF8, "application/json"));
 
 							if (httpResponse.IsSuccessStatusCode)
 							{
@@ -166,7 +166,7 @@ namespace NetGuardClient.Services
 				return true;
 
 			// dany certyfikat nie został wystawiony przez za ufany urząd certyfikacji lub poprawny w 100%
-			if ((sslPolicyErrors & SslPolicyErrors.RemoteCertificateChainErrors) != 0)
+			if (sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors)
 			{
 				if (chain != null && chain.ChainStatus != null)
 				{
@@ -178,8 +178,8 @@ namespace NetGuardClient.Services
 							// most likely a self signed cert!
 							if (status.Status == X509ChainStatusFlags.UntrustedRoot)
 							{
-								// dozwalamy na self-signed-certy (certyfikaty wystawione przez siebie samego)
-								continue;
+								// self-signed-certy (certyfikaty wystawione przez siebie samego) spoza zaufanych nie są dozwolone
+								return false;
 							}
 						}
 						// liczy się tylko NoError aby wszystko bylo OK
@@ -192,7 +192,7 @@ namespace NetGuardClient.Services
 				}
 
 				// zwracamy dobry wynik jak wszystko jest ok
-				return true;
+				return chain != null && chain.ChainStatus != null;
 			}
 
 			// nie przewidziane błędy -> brak połączenia

@@ -43,10 +43,10 @@ namespace NetGuardClient.Services {
         }
 
         public static IList<string> LoadLogHistory(string path, string productName) {
-            Regex reg = new Regex(productName + ".*.history");
+            Regex reg = new Regex("^" + Regex.Escape(productName) + ".*.history");
             var lines = new List<string>();
 
-            foreach (var file in Directory.GetFiles(path).Where(f => reg.IsMatch(f)).OrderByDescending(f => f)
+            foreach (var file in Directory.GetFiles(path).Where(f => reg.IsMatch(Path.GetFileName(f))).OrderByDescending(f => f)
                 .ToList()) {
                 var fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
