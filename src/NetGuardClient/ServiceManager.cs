@@ -64,11 +64,11 @@ namespace NetGuardClient {
 
 			KeyFile keyFile = GetKeyFile(programInfo);
 			if (keyFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
 			}
 
 			Tuple<short, UnregisterResult> unregisterResultTuple = await ApiService.Unregister(programInfo, keyFile);
-			if (unregisterResultTuple.Item1 != 1) {
+			if (unregisterResultTuple.Item1 != RequestResultPostStatus.OK) {
 				return new NetResult(unregisterResultTuple.Item1, GetInfo(unregisterResultTuple.Item2), unregisterResultTuple.Item2.Message);
 			}
 
@@ -134,16 +134,16 @@ namespace NetGuardClient {
 
 			KeyFile keyFile = GetKeyFile(programInfo);
 			if (keyFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
 			}
 
 			SessionFile sessionFile = FileService.GetSessionFile(programInfo, 0);
 			if (sessionFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cNoSessionEntry), MessageEnum.cNoSessionEntry);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cNoSessionEntry), MessageEnum.cNoSessionEntry);
 			}
 
 			Tuple<short, LogoutResult> logoutResultTuple = await ApiService.Logout(programInfo, keyFile, sessionFile);
-			if (logoutResultTuple.Item1 != 1) {
+			if (logoutResultTuple.Item1 != RequestResultPostStatus.OK) {
 				return new NetResult(logoutResultTuple.Item1, GetInfo(logoutResultTuple.Item2), logoutResultTuple.Item2.Message);
 			}
 
@@ -177,7 +177,7 @@ namespace NetGuardClient {
 			};
 
 			Tuple<short, GetClientConfigResult> clientConfigResult = await ApiService.GetClientConfig(programInfo);
-			if (clientConfigResult.Item1 == 1) {
+			if (clientConfigResult.Item1 == RequestResultPostStatus.OK) {
 				netResult.ClientSettings.MaxOfflineMinutes = clientConfigResult.Item2.OfflineMinutes;
 				netResult.ClientSettings.AuthIntervalMinutes = clientConfigResult.Item2.AuthIntervalMinutes;
 			} else {
@@ -205,7 +205,7 @@ namespace NetGuardClient {
 
 			KeyFile keyFile = GetKeyFile(programInfo);
 			if (keyFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
 			}
 
 			Tuple<short, KillSessionsResult> killSessionsResult = await ApiService.KillSessions(programInfo, keyFile, sessionsIds);
@@ -219,11 +219,11 @@ namespace NetGuardClient {
 
 			KeyFile keyFile = GetKeyFile(programInfo);
 			if (keyFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
 			}
 
 			Tuple<short, GetSessionsResult> getSessionsResult = await ApiService.GetSessions(programInfo, keyFile, licenses);
-			if (getSessionsResult.Item1 == 1) {
+			if (getSessionsResult.Item1 == RequestResultPostStatus.OK) {
 				return new NetResult(getSessionsResult.Item1, GetInfo(getSessionsResult.Item2, getSessionsResult.Item2.SessionsInfo.GetXmlStringUtf8()), getSessionsResult.Item2.Message);
 			}
 
@@ -246,7 +246,7 @@ namespace NetGuardClient {
 			List<Tuple<SessionFile, int>> sessionsToDelete = FileService.GetPids(programInfo);
 
 			foreach (Tuple<SessionFile, int> sessionToDelete in sessionsToDelete) {
-				if ((await ApiService.Logout(programInfo, keyFile, sessionToDelete.Item1)).Item1 != 2) {
+				if ((await ApiService.Logout(programInfo, keyFile, sessionToDelete.Item1)).Item1 != RequestResultPostStatus.NO_RESPONSE) {
 					FileService.DeleteSessionFile(programInfo, sessionToDelete.Item2);
 					continue;
 				}
@@ -264,7 +264,7 @@ namespace NetGuardClient {
 
 			string requestHistory = ApiService.GetRequestHistory(programInfo);
 
-			return new NetResult(1, GetInfo(MessageEnum.cNone, requestHistory), MessageEnum.cNone);
+			return new NetResult(NetResult.resultPositive, GetInfo(MessageEnum.cNone, requestHistory), MessageEnum.cNone);
 		}
 
 		public static async Task<NetResult> GetLicenses(ProgramInfo programInfo, String licenses) {
@@ -273,11 +273,11 @@ namespace NetGuardClient {
 
 			KeyFile keyFile = GetKeyFile(programInfo);
 			if (keyFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
 			}
 
 			Tuple<short, GetLicensesResult> getLicensesResult = await ApiService.GetLicenses(programInfo, keyFile, licenses);
-			if (getLicensesResult.Item1 == 1) {
+			if (getLicensesResult.Item1 == RequestResultPostStatus.OK) {
 				return new NetResult(getLicensesResult.Item1, GetInfo(getLicensesResult.Item2, getLicensesResult.Item2.LicensesInfo.GetXmlStringUtf8()), getLicensesResult.Item2.Message);
 			}
 
@@ -290,7 +290,7 @@ namespace NetGuardClient {
 
 			KeyFile keyFile = GetKeyFile(programInfo);
 			if (keyFile == null) {
-				return new NetResult(0, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
+				return new NetResult(NetResult.resultNegative, GetInfo(MessageEnum.cMissingKeyFile), MessageEnum.cMissingKeyFile);
 			}
 
 			Tuple<short, UnregisterLicensesResult> unregisterLicensesResult = await ApiService.UnregisterLicenses(programInfo, keyFile, licenses);

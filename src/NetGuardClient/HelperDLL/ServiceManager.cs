@@ -34,7 +34,7 @@ namespace NetGuardHelper
             // odczyt pliku rejestracyjnego
             KeyFile? keyFile = GetKeyFile(programInfo);
             if (keyFile == null)
-                return new NetResult(outcome: 0, info: "Brak wpisu key");
+                return new NetResult(outcome: NetResult.resultNegative, info: "Brak wpisu key");
 
             // zapytanie o wymazanie rejestracji
             Tuple<short, string> resultApi = await ApiService.Deregister(programInfo, keyFile);
@@ -89,13 +89,13 @@ namespace NetGuardHelper
             KeyFile? keyFile = GetKeyFile(programInfo);
 
             if (keyFile == null)
-                return new NetResult(outcome: 0, info: "Brak wpisu key");
+                return new NetResult(outcome: NetResult.resultNegative, info: "Brak wpisu key");
 
             // odczyt pliku sesji bieżącej
             SessionFile? sessionFile = FileService.GetSessionFile(programInfo);
 
             if (sessionFile == null)
-                return new NetResult(outcome: 0, info: "Brak wpisu sesji");
+                return new NetResult(outcome: NetResult.resultNegative, info: "Brak wpisu sesji");
 
             // przesłania do usługi danych procesu
             Tuple<short, string> resultApi = await ApiService.Logout(programInfo, keyFile, sessionFile);
