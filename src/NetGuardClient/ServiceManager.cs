@@ -11,7 +11,7 @@ namespace NetGuardClient {
 	public class ServiceManager {
 
 		private const string GET_SESSION_URL_STRING_TO_REPLACE_IN_CLIENT_LIBRARY = "GetSessionUrlStringToReplaceInClientLibrary";
-		private const string Kill_SESSION_URL_STRING_TO_REPLACE_IN_CLIENT_LIBRARY = "KillSessionUrlStringToReplaceInClientLibrary";
+		private const string KILL_SESSION_URL_STRING_TO_REPLACE_IN_CLIENT_LIBRARY = "KillSessionUrlStringToReplaceInClientLibrary";
 
 		private static String GetInfo(MessageEnum message) {
 			return GetInfo(message, String.Empty);

@@ -21,7 +21,7 @@ namespace NetGuardDll
         string GetSessions(string programInfo, string licenses);
         string KillSessions(string programInfo, string sessionsIds);
         string GetLicenses(string programInfo, string licenses);
-        string UnregisterLicenses(string programInfo, string sessionsIds);
+        string UnregisterLicenses(string programInfo, string licenses);
     }
 
     public interface INetGuardNET

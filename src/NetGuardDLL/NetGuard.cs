@@ -75,7 +75,7 @@ namespace NetGuardDll
 
         string INetGuard.GetLicenses(string programInfo, string licenses) => Json(() => GetLicenses(programInfo.FromJson<ProgramInfo>(), licenses));
 
-        string INetGuard.UnregisterLicenses(string programInfo, string sessionsIds) => Json(() => UnregisterLicenses(programInfo.FromJson<ProgramInfo>(), sessionsIds));
+        string INetGuard.UnregisterLicenses(string programInfo, string licenses) => Json(() => UnregisterLicenses(programInfo.FromJson<ProgramInfo>(), licenses));
 
         private static DateTime ParseTime(string currentTime) => DateTime.Parse(currentTime, CultureInfo.InvariantCulture);
 

@@ -213,12 +213,12 @@ namespace NetGuardClient.Services
 		/// <param name="licenseNo"></param>
 		/// <param name="maxSessions"></param>
 		/// <param name="dbTime"></param>
-		/// <param name="offlineHours"></param>
+		/// <param name="offlineMinutes"></param>
 		/// <param name="authIntervalMinutes"></param>
 		/// <param name="offlineAuthStart"></param>
 		/// <returns></returns>
 		internal static bool SaveKeyFile(bool overwriteOnly, ProgramInfo programInfo, string licenseNoEncrypted, string hashKey,
-			string licenseNo, int maxSessions, DateTime dbTime, double offlineHours, int authIntervalMinutes, DateTime? offlineAuthStart)
+			string licenseNo, int maxSessions, DateTime dbTime, double offlineMinutes, int authIntervalMinutes, DateTime? offlineAuthStart)
 		{
 			string filePath = Path.Combine(GetNetGuardUserPath(programInfo), GetKeyFileName(programInfo));
 			KeyFile keyFile = new KeyFile()
@@ -228,7 +228,7 @@ namespace NetGuardClient.Services
 				HashKey = hashKey,
 				LastAuth = dbTime,
 				MaxSessions = maxSessions,
-				OfflineMinutes = offlineHours,
+				OfflineMinutes = offlineMinutes,
 				AuthIntervalMinutes = authIntervalMinutes,
 				OfflineAuthStart = offlineAuthStart
 			};

@@ -38,8 +38,8 @@ namespace NetGuardHelper.Services
 
         internal static void SaveKeyFile(ProgramInfo programInfo, string licenseNoEncrypted, string hashKey, bool centralRegistration, string? licenseNo)
         {
-            string strParam = Path.Combine(NetGuardPath, GetKeyFileName(programInfo));
-            // serializacja KeyFile do strParam
+            string fileName = Path.Combine(NetGuardPath, GetKeyFileName(programInfo));
+            // serializacja KeyFile do fileName
             KeyFile keyFile = new KeyFile
             {
                 LicenseNo = licenseNo,
@@ -50,14 +50,14 @@ namespace NetGuardHelper.Services
 
             if (!Directory.Exists(NetGuardPath))
                 Directory.CreateDirectory(NetGuardPath);
-            File.WriteAllText(strParam, (JsonConvert.SerializeObject(keyFile)).Encrypt(GetFilePassword(programInfo)));
+            File.WriteAllText(fileName, (JsonConvert.SerializeObject(keyFile)).Encrypt(GetFilePassword(programInfo)));
         }
 
         internal static void SaveSessionFile(ProgramInfo programInfo, string sessionKey)
         {
             int pid = Process.GetCurrentProcess().Id;
-            string Strparam = Path.Combine(NetGuardPath, GetSessionFileName(pid, programInfo));
-            // serializacja SessionFile do Strparam
+            string fileName = Path.Combine(NetGuardPath, GetSessionFileName(pid, programInfo));
+            // serializacja SessionFile do fileName
             SessionFile sessionFile = new SessionFile
             {
                 SessionKey = sessionKey
@@ -65,7 +65,7 @@ namespace NetGuardHelper.Services
 
             if (!Directory.Exists(NetGuardPath))
                 Directory.CreateDirectory(NetGuardPath);
-            File.WriteAllText(Strparam, (JsonConvert.SerializeObject(sessionFile)).Encrypt(GetFilePassword(programInfo)));
+            File.WriteAllText(fileName, (JsonConvert.SerializeObject(sessionFile)).Encrypt(GetFilePassword(programInfo)));
         }
 
         internal static KeyFile? GetKeyFile(ProgramInfo programInfo)
