@@ -16,9 +16,7 @@ namespace RenleVan.Net
                 Assembly asm = Assembly.LoadFrom(dll);
                 Type t = asm.GetType(classType) ?? throw new Exception("Type " + classType + " not found");
                 ConstructorInfo ctor = t.GetConstructor(Type.EmptyTypes) ?? throw new Exception(".ctor not found");
-                object temp = ctor.Invoke(new object[0]);
-
-                plugin = temp ?? throw new Exception("Object was not created");
+                plugin = ctor.Invoke(new object[0]) ?? throw new Exception("Object was not created");
                 return true;
             }
             catch (Exception ex)

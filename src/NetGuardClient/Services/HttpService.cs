@@ -90,8 +90,7 @@ namespace NetGuardClient.Services
 		{
 			using (var httpClientHandler = new HttpClientHandler())
 			{
-				httpClientHandler.ServerCertificateCustomValidationCallback =
-				((message, cert, chain, errors) => CertificateValidationCallBack(message, cert, chain, errors));
+				httpClientHandler.ServerCertificateCustomValidationCallback = CertificateValidationCallBack;
 
 				// ustawienie używanego rodzaju protokołu bezpieczeństwa
 				ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;

@@ -43,11 +43,11 @@ namespace NetGuardHelper.Services
                     {
 
                         string url = ApiUrls[nUrl] + path;
-                                System.Threading.Tasks.Task<HttpResponseMessage> async_resp = client.GetAsync(url);
-                        if ((await async_resp).IsSuccessStatusCode)
+                        HttpResponseMessage response = await client.GetAsync(url);
+                        if (response.IsSuccessStatusCode)
                         {
                             lastWorkingAddress = nUrl;
-                            return JsonConvert.DeserializeObject<ApiResult>(await async_resp.Result.Content.ReadAsStringAsync());
+                            return JsonConvert.DeserializeObject<ApiResult>(await response.Content.ReadAsStringAsync());
                         }
                     }
                     catch (System.Exception)
