@@ -15,7 +15,7 @@ namespace NetGuardDll
         string IsRegistered(string programInfo);
         string Logout(string programInfo);
         string TestConnection(string programInfo);
-        string SetServersAddresses(string address);
+        string SetServersAddresses(string addresses);
         string GetClientConfig(string programInfo);
         string GetRequestHistory(string programInfo);
         string GetSessions(string programInfo, string licenses);
@@ -32,7 +32,7 @@ namespace NetGuardDll
         NetResult IsRegistered(ProgramInfo programInfo);
         NetResult Logout(ProgramInfo programInfo);
         NetResult TestConnection(ProgramInfo programInfo);
-        NetResult SetServersAddresses(string address);
+        NetResult SetServersAddresses(string addresses);
         NetResult GetClientConfig(ProgramInfo programInfo);
         NetResult GetRequestHistory(ProgramInfo programInfo);
         NetResult GetSessions(ProgramInfo programInfo, string licenses);

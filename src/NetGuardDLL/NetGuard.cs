@@ -32,9 +32,9 @@ namespace NetGuardDll
 
         public NetResult TestConnection(ProgramInfo programInfo) => Wait(() => ServiceManager.TestConnection(programInfo));
 
-        public NetResult SetServersAddresses(string address) => Run(() =>
+        public NetResult SetServersAddresses(string addresses) => Run(() =>
         {
-            ServiceManager.SetServersAddresses(address);
+            ServiceManager.SetServersAddresses(addresses);
             return new NetResult(NetResult.resultPositive, String.Empty, MessageEnum.cNone);
         });
 
@@ -63,7 +63,7 @@ namespace NetGuardDll
 
         string INetGuard.TestConnection(string programInfo) => Json(() => TestConnection(programInfo.FromJson<ProgramInfo>()));
 
-        string INetGuard.SetServersAddresses(string address) => Json(() => SetServersAddresses(address));
+        string INetGuard.SetServersAddresses(string addresses) => Json(() => SetServersAddresses(addresses));
 
         string INetGuard.GetClientConfig(string programInfo) => Json(() => GetClientConfig(programInfo.FromJson<ProgramInfo>()));
 

@@ -2,8 +2,8 @@ using NetGuardClient.Enums;
 
 namespace NetGuardClient.Models {
     public class NetResult {
-        //0 negatif (hata)
-        //1 pozitif (başarılı)
+        //0 negative (error)
+        //1 positive (success)
         //2 no response
         //3 exception
 
